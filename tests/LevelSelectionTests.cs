@@ -184,9 +184,12 @@ public class LevelSelectionTests : GameTest
     {
         OpenLevels();
         Run("swipe 1500 1000");
+        string log = null;
+        Application.logMessageReceived += (message, stackTrace, type) => log ??= message;
 
         Run("press Chapters Purchase");
 
+        Assert.Equal("OnPurchaseFailed: " + Purchaser.chapter_unlock_ProductIDNonConsumable + ", PaymentDeclined", log);
         Assert.False(Active("PayWall"));
         Assert.True(Active("PurchaseResult"));
         Assert.False(GameManager.Instance.fullGame);
