@@ -23,14 +23,15 @@ public static class DataManager
 
     private static SaveData _save;
 
+    private static string SavePath => Path.Combine(Application.persistentDataPath, FileName);
+
     private static SaveData Save
     {
         get
         {
             if (_save == null)
             {
-                var path = Path.Combine(Application.persistentDataPath, FileName);
-                _save = File.Exists(path) ? JsonUtility.FromJson<SaveData>(File.ReadAllText(path)) : NewSave();
+                _save = File.Exists(SavePath) ? JsonUtility.FromJson<SaveData>(File.ReadAllText(SavePath)) : NewSave();
             }
             return _save;
         }
@@ -72,7 +73,7 @@ public static class DataManager
     public static void SaveLevelData()
     {
         Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, FileName), JsonUtility.ToJson(Save, true));
+        File.WriteAllText(SavePath, JsonUtility.ToJson(Save, true));
     }
     #endregion
 }
