@@ -222,8 +222,8 @@ namespace UnityEngine
         {
             var name = pendingScene;
             pendingScene = null;
-            var kept = objects.Where(o => o.keep).SelectMany(o => o.GetComponentsInChildren<Transform>()).Select(t => t.gameObject);
-            objects.Except(kept.ToList()).ToList().ForEach(Destroy);
+            static bool Kept(GameObject o) => o.keep || o.transform.parent != null && Kept(o.transform.parent.gameObject);
+            objects.Where(o => !Kept(o)).ToList().ForEach(Destroy);
             activeScene = new Scene(name, scenes.IndexOf(name));
             Print("[scene] " + name);
             _building = true;
