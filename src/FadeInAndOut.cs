@@ -21,7 +21,7 @@ public class FadeInAndOut : MonoBehaviour {
       var alpha = Mathf.Lerp(
         sprite.color.a,
         _targetAlpha,
-        Time.deltaTime * .0001f);
+        Time.deltaTime * 2f);
       sprite.color = new Color(
         sprite.color.r,
         sprite.color.g,
@@ -31,15 +31,14 @@ public class FadeInAndOut : MonoBehaviour {
       Debug.Log(alpha + "dif" + _diff + "rate" + _rate);
     }
     else {
+      sprite.color = new Color(
+        sprite.color.r,
+        sprite.color.g,
+        sprite.color.b,
+        _targetAlpha);
       // Toggles the target between 0 and 1: |0 - 1| = 1 and |1 - 1| = 0.
       _targetAlpha = Mathf.Abs(_targetAlpha - 1);
       _diff = Mathf.Abs(sprite.color.a - _targetAlpha);
     }
-
-    sprite.color = new Color(
-      sprite.color.r,
-      sprite.color.g,
-      sprite.color.b,
-      _targetAlpha);
   }
 }

@@ -197,18 +197,20 @@ public class LevelTests : GameTest
     #endregion
 
     [Fact]
-    public void TheBlinkingImageTogglesItsAlpha()
+    public void TheBlinkingImageFadesOutAndBackIn()
     {
         PlayLevel(0, 0);
 
-        var alphas = Enumerable.Range(0, 6).Select(i =>
+        var alphas = Enumerable.Range(0, 40).Select(i =>
         {
-            Run("wait 0.02");
+            Run("wait 0.1");
             return Get<Image>("Blink").color.a;
         }).ToList();
 
-        Assert.Contains(0f, alphas);
-        Assert.Contains(1f, alphas);
+        var faded = alphas.FindIndex(a => a < .05f);
+        Assert.Contains(alphas, a => a > .2f && a < .8f);
+        Assert.True(faded > 0);
+        Assert.Contains(alphas.Skip(faded), a => a > .9f);
     }
 
     [Fact]
