@@ -161,7 +161,8 @@ public class MainMenuUI : MonoBehaviour
     {
         Debug.Log("ChangeAlpha alpha");
 
-        // Unlike ShowOrHideCredit, this does not change gameState.
+        // Like ShowOrHideCredit, this sets gameState back, so the next Escape opens the exit prompt.
+        GameManager.Instance.gameState = GameState.MainMenu;
         _fadeInCanvasGroupMainMenu.interactable = true;
         _fadeInCanvasGroupMainMenu.blocksRaycasts = true;
 

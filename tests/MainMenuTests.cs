@@ -94,6 +94,8 @@ public class MainMenuTests : GameTest
         Assert.Equal(0, Get<CanvasGroup>("Credits").alpha);
         Assert.Equal(1, Get<CanvasGroup>("Menu").alpha);
         Assert.Equal(0, Get<CanvasGroup>("ExitPrompt").alpha);
+        Run("key Escape", "wait 1");
+        Assert.Equal(1, Get<CanvasGroup>("ExitPrompt").alpha);
 
         Run("press HideCredits ChangeAlpha false");
         Assert.Equal(GameState.MainMenu, GameManager.Instance.gameState);
