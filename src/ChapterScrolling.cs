@@ -214,7 +214,7 @@ public class ChapterScrolling : MonoBehaviour {
           }
         }
 
-        if (_touch.phase == TouchPhase.Ended) {
+        if (_touch.phase == TouchPhase.Ended || _touch.phase == TouchPhase.Canceled) {
           _canvasGroup.interactable = true;
 
           var diff2 = ((_touch.position.x - _touchStartPos)) / Screen.width *

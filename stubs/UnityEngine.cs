@@ -548,7 +548,8 @@ namespace UnityEngine
     {
         Began,
         Moved,
-        Ended
+        Ended,
+        Canceled
     }
 
     public enum KeyCode
