@@ -17,12 +17,9 @@ public class Purchaser : MonoBehaviour, IStoreListener
     #region UnityMethods
     private void Start()
     {
-        if (_storeController == null)
-        {
-            var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
-            builder.AddProduct(chapter_unlock_ProductIDNonConsumable, ProductType.NonConsumable);
-            UnityPurchasing.Initialize(this, builder);
-        }
+        var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+        builder.AddProduct(chapter_unlock_ProductIDNonConsumable, ProductType.NonConsumable);
+        UnityPurchasing.Initialize(this, builder);
     }
     #endregion
 
