@@ -34,12 +34,12 @@ public class MainMenuUI : MonoBehaviour
         float targetAspect = 16.0f / 9.0f;
 
         // determine the game window's current aspect ratio
-        float windowaspect = (float)Screen.width / (float)Screen.height;
+        float windowAspect = (float)Screen.width / Screen.height;
 
-        // current viewport height should be scaled by this amount
-        float scaleheight1 = Mathf.Min(targetAspect, windowaspect);
+        // the canvas takes the narrower of the two aspects
+        float canvasAspect = Mathf.Min(targetAspect, windowAspect);
 
-        float currentSize = scaleheight1 * 1080;
+        float currentSize = canvasAspect * 1080;
 
         mainCanvas.GetComponent<RectTransform>().sizeDelta = new Vector2(currentSize, 1080);
 
