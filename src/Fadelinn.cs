@@ -16,22 +16,22 @@ public class Fadelinn : MonoBehaviour {
   /// just faded, its alpha is already 1, so the chain ends.
   /// </summary>
   private IEnumerator TransitionAlpha(
-    float targetAlpha, float transitionTime, CanvasGroup _canvasGroup) {
-    float diff = Mathf.Abs(_canvasGroup.alpha - targetAlpha);
+    float targetAlpha, float transitionTime, CanvasGroup canvasGroup) {
+    float diff = Mathf.Abs(canvasGroup.alpha - targetAlpha);
     float rate = 0;
     while (diff > .05f) {
-      _canvasGroup.alpha = Mathf.SmoothDamp(
-        _canvasGroup.alpha,
+      canvasGroup.alpha = Mathf.SmoothDamp(
+        canvasGroup.alpha,
         targetAlpha,
         ref rate,
         transitionTime,
         10f,
         Time.unscaledDeltaTime);
-      diff = Mathf.Abs(_canvasGroup.alpha - targetAlpha);
+      diff = Mathf.Abs(canvasGroup.alpha - targetAlpha);
       yield return null;
     }
 
-    _canvasGroup.alpha = targetAlpha;
+    canvasGroup.alpha = targetAlpha;
 
     if (_levelAndCredit.alpha < 1) {
       StartCoroutine(TransitionAlpha(1, 0.2f, _levelAndCredit));

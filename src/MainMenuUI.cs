@@ -135,21 +135,21 @@ public class MainMenuUI : MonoBehaviour
         StartCoroutine(TransitionAlpha(0, .2f, _fadeInCanvasGroupExitGame));
     }
 
-    IEnumerator TransitionAlpha(float targetAlpha, float transitionTime, CanvasGroup _canvasGroup)
+    IEnumerator TransitionAlpha(float targetAlpha, float transitionTime, CanvasGroup canvasGroup)
     {
-        float diff = Mathf.Abs(_canvasGroup.alpha - targetAlpha);
+        float diff = Mathf.Abs(canvasGroup.alpha - targetAlpha);
         float rate = 0;
 
         while (diff > 0.05f)
         {
             // Unscaled time keeps fades running while Time.timeScale is 0, and the final line
             // snaps the alpha exactly.
-            _canvasGroup.alpha = Mathf.SmoothDamp(_canvasGroup.alpha, targetAlpha, ref rate, transitionTime, 10, Time.unscaledDeltaTime);
-            diff = Mathf.Abs(_canvasGroup.alpha - targetAlpha);
+            canvasGroup.alpha = Mathf.SmoothDamp(canvasGroup.alpha, targetAlpha, ref rate, transitionTime, 10, Time.unscaledDeltaTime);
+            diff = Mathf.Abs(canvasGroup.alpha - targetAlpha);
             yield return null;
         }
 
-        _canvasGroup.alpha = targetAlpha;
+        canvasGroup.alpha = targetAlpha;
     }
 
     public void ExitGame()
@@ -177,19 +177,19 @@ public class MainMenuUI : MonoBehaviour
         Application.OpenURL("http://www.games-publisher.example");
     }
 
-    IEnumerator TransitionAlpha2CanvasGroup(float targetAlpha, float transitionTime, CanvasGroup _canvasGroup)
+    IEnumerator TransitionAlpha2CanvasGroup(float targetAlpha, float transitionTime, CanvasGroup canvasGroup)
     {
-        float diff = Mathf.Abs(_canvasGroup.alpha - targetAlpha);
+        float diff = Mathf.Abs(canvasGroup.alpha - targetAlpha);
         float rate = 0;
 
         while (diff > 0.05f)
         {
-            _canvasGroup.alpha = Mathf.SmoothDamp(_canvasGroup.alpha, targetAlpha, ref rate, transitionTime, 10, Time.unscaledDeltaTime);
-            diff = Mathf.Abs(_canvasGroup.alpha - targetAlpha);
+            canvasGroup.alpha = Mathf.SmoothDamp(canvasGroup.alpha, targetAlpha, ref rate, transitionTime, 10, Time.unscaledDeltaTime);
+            diff = Mathf.Abs(canvasGroup.alpha - targetAlpha);
             yield return null;
         }
         
-        _canvasGroup.alpha = targetAlpha;
+        canvasGroup.alpha = targetAlpha;
 
         // The menu fades back in only after credits reach 0, and only if it isn't already fully
         // visible.

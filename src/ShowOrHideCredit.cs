@@ -37,19 +37,19 @@ public class ShowOrHideCredit : MonoBehaviour
     #endregion
 
     #region CoroutineMethods
-    IEnumerator TransitionAlpha(float targetAlpha, float transitionTime, CanvasGroup _canvasGroup)
+    IEnumerator TransitionAlpha(float targetAlpha, float transitionTime, CanvasGroup canvasGroup)
     {
-        float diff = Mathf.Abs(_canvasGroup.alpha - targetAlpha);
+        float diff = Mathf.Abs(canvasGroup.alpha - targetAlpha);
         float rate = 0;
 
         while (diff > 0.05f)
         {
-            _canvasGroup.alpha = Mathf.SmoothDamp(_canvasGroup.alpha, targetAlpha, ref rate, transitionTime, 10, Time.unscaledDeltaTime);
-            diff = Mathf.Abs(_canvasGroup.alpha - targetAlpha);
+            canvasGroup.alpha = Mathf.SmoothDamp(canvasGroup.alpha, targetAlpha, ref rate, transitionTime, 10, Time.unscaledDeltaTime);
+            diff = Mathf.Abs(canvasGroup.alpha - targetAlpha);
             yield return null;
         }
 
-        _canvasGroup.alpha = targetAlpha;
+        canvasGroup.alpha = targetAlpha;
 
         // Chains the fade-in after the fade-out reaches 0, so the two groups never fade together.
         if (_fadeInCanvasGroup.alpha < 1)
