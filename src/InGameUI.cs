@@ -257,15 +257,15 @@ public class InGameUI : MonoBehaviour {
     float constX = trans.anchoredPosition.x;
 
     while (diff > .05f) {
-      var div = Mathf.SmoothDamp(
+      var y = Mathf.SmoothDamp(
         trans.anchoredPosition.y,
         targetOffset,
         ref rate,
         transitionTime,
         10000,
         Time.unscaledDeltaTime);
-      trans.anchoredPosition = new Vector2(constX, div);
-      diff = Mathf.Abs(div - targetOffset);
+      trans.anchoredPosition = new Vector2(constX, y);
+      diff = Mathf.Abs(y - targetOffset);
       yield return null;
     }
 
