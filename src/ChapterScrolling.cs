@@ -192,7 +192,7 @@ public class ChapterScrolling : MonoBehaviour {
           // Rubber band past either end: every 180 units of overshoot halves the move. At 360 past
           // 0, a finger move counts only a quarter.
           if (_container.anchoredPosition.x > 0) {
-            diff /= Mathf.Pow(2, (_container.anchoredPosition.x / 180f));
+            diff /= Mathf.Pow(2, _container.anchoredPosition.x / 180f);
           }
 
           if (_container.anchoredPosition.x < -5400f) {
@@ -217,22 +217,22 @@ public class ChapterScrolling : MonoBehaviour {
         if (_touch.phase == TouchPhase.Ended || _touch.phase == TouchPhase.Canceled) {
           _canvasGroup.interactable = true;
 
-          var diff2 = ((_touch.position.x - _touchStartPos)) / Screen.width *
+          var totalDiff = (_touch.position.x - _touchStartPos) / Screen.width *
             1920f;
 
           // A one-way swipe flips chapter after 20 units. Otherwise 200 units are needed, and
           // anything less snaps back to the current chapter.
-          if (movingRight && diff2 > 20) {
+          if (movingRight && totalDiff > 20) {
             GoToChapter(_currentChapter - 1);
           }
-          else if (movingLeft && diff2 < -20) {
+          else if (movingLeft && totalDiff < -20) {
             GoToChapter(_currentChapter + 1);
           }
           else {
-            if (diff2 < -200) {
+            if (totalDiff < -200) {
               GoToChapter(_currentChapter + 1);
             }
-            else if (diff2 > 200) {
+            else if (totalDiff > 200) {
               GoToChapter(_currentChapter - 1);
             }
             else {
