@@ -86,7 +86,7 @@ public class StartToPlay : MonoBehaviour {
         CameraController.enabled = true;
         // Deactivating this object doesn't stop the method; ResumeGame and the tutorial steps
         // below still run.
-        this.gameObject.SetActive(false);
+        gameObject.SetActive(false);
         GameManager.Instance.ResumeGame();
 
         // A funnel step is sent each time one of these five levels starts, replays included. Other
