@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 7 to 15 and the log viewer: the level selection, its chapter carousel and the store.
+/// The level selection, its chapter carousel, the store and the log viewer.
 /// </summary>
 public class LevelSelectionTests : GameTest
 {

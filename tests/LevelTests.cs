@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 16 to 23: in a level, its result, the chapter end and the retired replay; then the rules of
+/// A level, its result, the chapter end and the retired replay; then the rules of
 /// progress and saving under them.
 /// </summary>
 public class LevelTests : GameTest

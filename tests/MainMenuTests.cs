@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 to 6: the main menu.
+/// The main menu.
 /// </summary>
 public class MainMenuTests : GameTest
 {
